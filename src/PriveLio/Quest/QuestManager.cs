@@ -79,6 +79,8 @@ namespace PriveLio.Quest
 			quest.OnChangeState -= OnChangeState;
 			if (quest.State == STATE.ING)
 				quest.EndTracking();
+
+			quests.Remove(quest);
 		}
 
 		public void ResetQuest()

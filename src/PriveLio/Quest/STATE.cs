@@ -1,0 +1,9 @@
+namespace PriveLio.Quest
+{
+	public enum STATE
+	{
+		ING,
+		ACHIEVED,
+		REWARDED,
+	}
+}

@@ -1,0 +1,6 @@
+public enum RECYCLE_STATE
+{
+	PREPARED,
+	OCCUPIED,
+	ABANDONED,
+}

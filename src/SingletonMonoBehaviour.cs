@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T instance;
+	public static T Instance
+	{
+		get {
+			if (instance == null) {
+				instance = FindObjectOfType<T>();
+				if (instance == null) {
+					GameObject go = new GameObject(typeof(T).Name);
+					DontDestroyOnLoad(go);
+					instance = go.AddComponent<T>();
+				}
+			}
+			return instance;
+		}
+	}
+}
