@@ -1,0 +1,6 @@
+public interface IUIManager
+{
+    void OnBuyItem(ShopPopup.ITEM item);
+
+    void OnClickContact();
+}

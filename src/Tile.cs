@@ -1,0 +1,15 @@
+public class Tile : BMRecycler
+{
+    public enum TYPE
+    {
+        NONE,
+        A,
+        B,
+        C,
+        D,
+        E,
+        F,
+    }
+
+    public TYPE Type;
+}

@@ -1,0 +1,5 @@
+public enum TutorialStep
+{
+    PLACE,
+    MERGE,
+}
