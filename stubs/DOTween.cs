@@ -12,7 +12,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InBack, OutBack }
+    public enum Ease { Linear, InQuad, OutQuad, InBack, OutBack }
 
     public class Tween
     {

@@ -53,11 +53,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return o != null;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             if (original is GameObject go)
