@@ -339,11 +339,8 @@ public class Board : MonoBehaviour
 
     private void ShowTutorialText(string text)
     {
-        if (tutorialText != null)
-        {
-            tutorialText.text = text ?? string.Empty;
-            tutorialText.gameObject.SetActive(text != null);
-        }
+        tutorialText.text = text ?? string.Empty;
+        tutorialText.gameObject.SetActive(text != null);
     }
 
     private void ResetBoard()

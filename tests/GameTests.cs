@@ -166,6 +166,17 @@ public class GameTests
     }
 
     [Fact]
+    public void AGameOfAHundredMergesAsksForASurvey()
+    {
+        Start("1|1|1|500|100|0|0234134123123413412312341");
+
+        Assert.Contains("havingFunPopup", Play("tap 0 0", "click continuePopup OnClickNo", "wait 7"));
+        Assert.Contains("ratePopup", Play("click havingFunPopup OnClickYes"));
+        Assert.Contains("tapToContinue", Play("click ratePopup OnClickYes"));
+        Assert.Equal(1, PlayerPrefs.GetInt("SURVEY"));
+    }
+
+    [Fact]
     public void ASavedGameIsResumedByANewStart()
     {
         Start();
