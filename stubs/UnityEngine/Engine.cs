@@ -92,7 +92,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static int frameCount { get; internal set; }
+        internal static int frameCount { get; set; }
         public static float deltaTime { get { return 1f / 60f; } }
         public static float time { get { return frameCount / 60f; } }
     }

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInInspector = 2 }
+    public enum HideFlags { HideInInspector = 2 }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
@@ -330,7 +330,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
