@@ -181,7 +181,7 @@ public class BMPool : ScriptableObject
 	void CheckMold(string itemName,Transform parent = null)
 	{
 		itemName = itemName.ToLower();
-		if(!molds.ContainsKey(itemName))
+		if(!molds.ContainsKey(itemName) || molds[itemName] == null)
 		{
 			GameObject mold = Resources.Load(prefabPath+"/"+itemName) as GameObject;
 			Debugger.Assert(mold != null,prefabPath + "/"+itemName + " is not located");
@@ -193,8 +193,8 @@ public class BMPool : ScriptableObject
 				go.transform.parent = parent;
 			}
 
-			molds.Add(itemName, go);
-			pools.Add(itemName, new List<BMRecycler>());
+			molds[itemName] = go;
+			pools[itemName] = new List<BMRecycler>();
 		}
 	}
 
@@ -336,6 +336,8 @@ public class BMPool : ScriptableObject
 
 		pools.Clear();
 		molds.Clear();
+		initialized = false;
+		Initialize();
 
 		Resources.UnloadUnusedAssets();
 	}

@@ -1202,6 +1202,7 @@ public class UIManager : MonoBehaviour, IUIManager
 
         captureCamera.targetTexture = null;
         RenderTexture.active = null;
+        UnityEngine.Object.Destroy(rt);
 
         tex.Trim();
 

@@ -28,6 +28,7 @@ public class FrameworkTests
         Assert.Equal(8, Convert.FromBase64String(made).Length);
         Assert.NotEqual(made, APCryptography.Encrypt("12|1|4"));
         Assert.Equal("12|1|3", APCryptography.Decrypt(made));
+        Assert.Equal("Café|1", APCryptography.Decrypt(APCryptography.Encrypt("Café|1")));
     }
 
     class Node
@@ -85,6 +86,20 @@ public class FrameworkTests
         BMPool.WarmUpItem("crate", 3);
         Assert.Empty(BMPool.GetUsingItems("crate"));
         Assert.Equal("crate_0", BMPool.GetItem("crate").name);
+
+        GameObject parent = new GameObject("parent");
+        BMPool.Clear();
+        BMPool.GetItem("ball", parent.transform);
+        UnityEngine.Object.Destroy(parent);
+        Assert.True(BMPool.GetItem("ball").activeSelf);
+
+        GameObject coin = new GameObject("coin");
+        coin.AddComponent<BMRecycler>();
+        BMPool.Instance.prefabs = new[] { coin };
+        BMPool.Clear();
+        Assert.True(BMPool.Contains("coin"));
+        BMPool.Instance.prefabs = null;
+        BMPool.Clear();
     }
 
     class TestQuest : Quest

@@ -40,7 +40,7 @@ public class GameTests
         Scene.Load(dataPath);
         Assert.Contains("tutorialText: Tap the empty cell left", Scene.Screen());
 
-        string screen = Play("tap 0 0", "tap 1 2", "tap 3 2");
+        string screen = Play("tap 9 9", "tap x", "click Nothing Go", "click UI", "key Foo", "wait x", "tap 0 0", "tap 1 2", "tap 3 2");
 
         Assert.Contains(". . . B .", screen);
         Assert.Contains("mergeText: 1", screen);

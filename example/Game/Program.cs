@@ -84,17 +84,30 @@ public static class Scene
         switch (words.FirstOrDefault())
         {
             case "tap":
-                Cell cell = board.GetComponentsInChildren<Cell>().First(c => c.Point.X == int.Parse(words[1]) && c.Point.Y == int.Parse(words[2]));
-                ((IPointerClickHandler)cell).OnPointerClick(new PointerEventData(EventSystem.current));
+                Cell cell = words.Length > 2 && int.TryParse(words[1], out int x) && int.TryParse(words[2], out int y) ? board.GetComponentsInChildren<Cell>().FirstOrDefault(c => c.Point.X == x && c.Point.Y == y) : null;
+                if (cell != null)
+                {
+                    ((IPointerClickHandler)cell).OnPointerClick(new PointerEventData(EventSystem.current));
+                }
                 break;
             case "click":
-                GameObject.Find(words[1]).SendMessage(words[2]);
+                GameObject target = words.Length > 2 ? GameObject.Find(words[1]) : null;
+                if (target != null)
+                {
+                    target.SendMessage(words[2]);
+                }
                 break;
             case "key":
-                Engine.ReleaseKey(Enum.Parse<KeyCode>(words[1]));
+                if (Enum.TryParse(words.ElementAtOrDefault(1), out KeyCode key))
+                {
+                    Engine.ReleaseKey(key);
+                }
                 break;
             case "wait":
-                Engine.Run(float.Parse(words[1]));
+                if (float.TryParse(words.ElementAtOrDefault(1), out float seconds))
+                {
+                    Engine.Run(seconds);
+                }
                 break;
             case "quit":
                 return false;

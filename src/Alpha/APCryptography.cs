@@ -42,7 +42,7 @@ namespace Alpha
 			{
 				using (CryptoStream cryptoStream = new CryptoStream(memoryStream, dESCryptoServiceProvider.CreateEncryptor(), CryptoStreamMode.Write))
 				{
-					byte[] bytes = Encoding.Default.GetBytes(text);
+					byte[] bytes = Encoding.UTF8.GetBytes(text);
 					cryptoStream.Write(bytes, 0, bytes.Length);
 					cryptoStream.FlushFinalBlock();
 					string text2 = Convert.ToBase64String(memoryStream.ToArray());
@@ -63,7 +63,7 @@ namespace Alpha
 			{
 				using (CryptoStream cryptoStream = new CryptoStream(memoryStream, dESCryptoServiceProvider.CreateDecryptor(), CryptoStreamMode.Read))
 				{
-					using (StreamReader streamReader = new StreamReader(cryptoStream, Encoding.ASCII))
+					using (StreamReader streamReader = new StreamReader(cryptoStream, Encoding.UTF8))
 					{
 						string text = streamReader.ReadToEnd();
 						result = text;

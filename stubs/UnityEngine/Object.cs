@@ -55,6 +55,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
+            if (original == null)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
             if (original is GameObject go)
             {
                 GameObject clone = go.Clone(null);
