@@ -9,11 +9,11 @@ namespace Alpha
 	{
 		public static List<T> GetLink<T>(Point startPoint, Func<Point, T> lookup, Func<T, T, bool> comparison)
 		{
-			List<T> list = new List<T>();
+			List<T> link = new List<T>();
 			Stack<T> stack = new Stack<T>();
-			Dictionary<T, Point> dictionary = new Dictionary<T, Point>();
+			Dictionary<T, Point> points = new Dictionary<T, Point>();
 
-			Size[] array = new Size[]
+			Size[] directions = new Size[]
 			{
 				new Size(-1, 0),
 				new Size(1, 0),
@@ -21,36 +21,36 @@ namespace Alpha
 				new Size(0, -1),
 			};
 
-			T t = lookup(startPoint);
-			stack.Push(t);
-			dictionary.Add(t, startPoint);
+			T start = lookup(startPoint);
+			stack.Push(start);
+			points.Add(start, startPoint);
 
 			while (stack.Count > 0)
 			{
-				T t2 = stack.Pop();
-				if (comparison(t2, t))
+				T current = stack.Pop();
+				if (comparison(current, start))
 				{
-					list.Add(t2);
-					Point point = dictionary[t2];
-					for (int i = 0; i < array.Length; i++)
+					link.Add(current);
+					Point point = points[current];
+					for (int i = 0; i < directions.Length; i++)
 					{
-						Point point2 = point + array[i];
-						T t3 = lookup(point2);
-						if (t3 != null)
+						Point neighborPoint = point + directions[i];
+						T neighbor = lookup(neighborPoint);
+						if (neighbor != null)
 						{
-							if (!list.Contains(t3))
+							if (!link.Contains(neighbor))
 							{
-								if (!dictionary.ContainsKey(t3))
+								if (!points.ContainsKey(neighbor))
 								{
-									stack.Push(t3);
-									dictionary.Add(t3, point2);
+									stack.Push(neighbor);
+									points.Add(neighbor, neighborPoint);
 								}
 							}
 						}
 					}
 				}
 			}
-			return list;
+			return link;
 		}
 	}
 }

@@ -6,37 +6,37 @@ namespace Alpha
 	{
 		public MSRandom()
 		{
-			DateTime dateTime = DateTime.Now.ToLocalTime();
-			DateTime dateTime2 = new DateTime(1970, 1, 1).ToLocalTime();
-			this.Seed = (long)(dateTime - dateTime2).TotalSeconds;
+			DateTime now = DateTime.Now.ToLocalTime();
+			DateTime epoch = new DateTime(1970, 1, 1).ToLocalTime();
+			Seed = (long)(now - epoch).TotalSeconds;
 		}
 
 		public MSRandom(long seed)
 		{
-			this.Seed = seed;
+			Seed = seed;
 		}
 
 		public long Seed { get; set; }
 
 		public int Next()
 		{
-			return (int)(this.RandomTable() % 2147483647L);
+			return (int)(RandomTable() % int.MaxValue);
 		}
 
 		public int Next(int max)
 		{
-			return (int)(this.RandomTable() % (long)max);
+			return (int)(RandomTable() % max);
 		}
 
 		public int Next(int min, int max)
 		{
-			return (int)(this.RandomTable() % (long)(max - min) + (long)min);
+			return (int)(RandomTable() % (max - min) + min);
 		}
 
 		private long RandomTable()
 		{
-			this.Seed = this.Seed * 214013L + 2531011L;
-			return this.Seed >> 16 & 32767L;
+			Seed = Seed * 214013L + 2531011L;
+			return Seed >> 16 & 32767L;
 		}
 	}
 }
