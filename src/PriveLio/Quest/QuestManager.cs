@@ -39,24 +39,24 @@ namespace PriveLio.Quest
 		[HideInInspector]
 		public GameObject questObj;
 
-		public static List<Quest> Quests { get { return SingletonMonoBehaviour<QuestManager>.Instance.quests; } }
+		public static List<Quest> Quests { get { return Instance.quests; } }
 		private List<Quest> quests = new List<Quest>();
 		private bool isDisplayingBanner = false;
 		private Queue displayQueue = new Queue();
 
 		public static void Register(Quest quest)
 		{
-			SingletonMonoBehaviour<QuestManager>.Instance._Register(quest);
+			Instance._Register(quest);
 		}
 
 		public static void Unregister(Quest quest)
 		{
-			SingletonMonoBehaviour<QuestManager>.Instance._Unregister(quest);
+			Instance._Unregister(quest);
 		}
 
 		public static Quest GetQuestWithID(string id)
 		{
-			return SingletonMonoBehaviour<QuestManager>.Instance._GetQuestWithID(id);
+			return Instance._GetQuestWithID(id);
 		}
 
 		public void _Register(Quest quest)
@@ -98,7 +98,7 @@ namespace PriveLio.Quest
 			if (state == STATE.ACHIEVED)
 			{
 				quest.EndTracking();
-				ShowNotifiactionBanner(quest);
+				ShowNotificationBanner(quest);
 			}
 
 			if (state == STATE.REWARDED)
@@ -112,16 +112,16 @@ namespace PriveLio.Quest
 			return quests.Find(a => a.ID.Equals(id));
 		}
 
-		void ShowNotifiactionBanner(Quest quest)
+		void ShowNotificationBanner(Quest quest)
 		{
 			displayQueue.Enqueue(quest);
 			if (!isDisplayingBanner)
 			{
-				StartCoroutine(coShowNotifiactionBanner());
+				StartCoroutine(coShowNotificationBanner());
 			}
 		}
 
-		IEnumerator coShowNotifiactionBanner()
+		IEnumerator coShowNotificationBanner()
 		{
 			isDisplayingBanner = true;
 			while (displayQueue.Count > 0)
