@@ -157,7 +157,7 @@ public class BMPool : ScriptableObject
 
 		int delta = count - pool.Count;
 		for(int i = 0; i<delta; ++i){
-			go = Instantiate(molds[itemName.ToLower()]) as GameObject;
+			go = Instantiate(molds[itemName.ToLower()]);
 			go.name = itemName+"_"+i.ToString();
 			BMRecycler recycler = go.GetComponent<BMRecycler>();
 			recycler.Release();
@@ -185,7 +185,7 @@ public class BMPool : ScriptableObject
 		{
 			GameObject mold = Resources.Load(prefabPath+"/"+itemName) as GameObject;
 			Debugger.Assert(mold != null,prefabPath + "/"+itemName + " is not located");
-			GameObject go = GameObject.Instantiate(mold) as GameObject;
+			GameObject go = GameObject.Instantiate(mold);
 			go.SetActive(false);
 			go.name = itemName;
 
@@ -204,8 +204,8 @@ public class BMPool : ScriptableObject
 		CheckMold(itemName, parent);
 		Debugger.Assert(Contains(itemName),"Can't find item - "+itemName);
 
-		List<BMRecycler> pools = this.pools[itemName.ToLower()];
-		foreach(BMRecycler item in pools)
+		List<BMRecycler> pool = pools[itemName.ToLower()];
+		foreach(BMRecycler item in pool)
 		{
 			if(item.IsPrepared)
 			{
@@ -217,10 +217,10 @@ public class BMPool : ScriptableObject
 		BMRecycler recycler = null;
 		if(newItem == null)
 		{
-			newItem = GameObject.Instantiate(molds[itemName.ToLower()]) as GameObject;
+			newItem = GameObject.Instantiate(molds[itemName.ToLower()]);
 			newItem.name = itemName;
 			recycler = newItem.GetComponent<BMRecycler>();
-			pools.Add(recycler);
+			pool.Add(recycler);
 		}
 		else
 		{
