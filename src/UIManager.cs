@@ -246,7 +246,7 @@ public class UIManager : MonoBehaviour, IUIManager
         itemUI = itemButton.GetComponent<RectTransform>();
 
         Platform.Init();
-        global::Fabric.Runtime.Fabric.Initialize();
+        Fabric.Runtime.Fabric.Initialize();
 
         Wallet.itemChangedCallback += OnChangeItem;
     }
@@ -1151,7 +1151,7 @@ public class UIManager : MonoBehaviour, IUIManager
             string encoded = PlayerPrefs.GetString("SAVED_PLAYDATA");
             string decrypt = Alpha.APCryptography.Decrypt(encoded);
             string[] chunk = decrypt.Split('|');
-            Basket = int.Parse(chunk[0].ToString());
+            Basket = int.Parse(chunk[0]);
             didContinue = chunk[1] == "1";
             accumulationItemCount = int.Parse(chunk[2]);
         }
@@ -1342,8 +1342,8 @@ public class UIManager : MonoBehaviour, IUIManager
             
         Sequence sequence = DOTween.Sequence().SetId(itemGainText.GetInstanceID());
         sequence.Append(itemGainText.rectTransform.DOAnchorPosY(50f, 1f));
-        sequence.Insert((0f), itemGainText.DOColor(Color.white, 0.3f));
-        sequence.Insert((0.3f), itemGainText.DOColor(clear, 0.7f).SetEase(Ease.InQuad));
+        sequence.Insert(0f, itemGainText.DOColor(Color.white, 0.3f));
+        sequence.Insert(0.3f, itemGainText.DOColor(clear, 0.7f).SetEase(Ease.InQuad));
 
         sequence.OnComplete(() =>
         {
