@@ -787,7 +787,7 @@ public class UIManager : MonoBehaviour, IUIManager
     }
     
     /// <summary>
-    ///     <see cref="Board"/>에서 합체가능한 <see cref="Cell.Tile.Type.E"/>를 선택했을 때 실행되는 메소드.
+    ///     <see cref="Board"/>에서 합체가능한 <see cref="Tile.TYPE.E"/>를 선택했을 때 실행되는 메소드.
     /// </summary>
     /// <param name="cell"></param>
     private void OnClickLinkedE(Cell cell)
