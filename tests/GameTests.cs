@@ -6,7 +6,7 @@ using PriveLio.Store;
 using UnityEngine;
 using Xunit;
 
-// each job of the game, played through the example's scene and commands as a player types them
+// each thing the game does, played through the example's scene and commands as a player types them
 public class GameTests
 {
     private readonly string dataPath = Path.Combine(Path.GetTempPath(), "MergeCityTests", Guid.NewGuid().ToString());
